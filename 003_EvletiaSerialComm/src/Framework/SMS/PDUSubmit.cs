@@ -204,13 +204,13 @@ namespace Evletia.SerialComm.Framework.SMS
                 vp = new byte[0];
             }
 
-            // Only udl bytes are copied here, unlike in PDUDeliver. Any trailing bytes are
-            // ignored.
+            // UDL counts septets: only the octets that hold them are copied, and only udl
+            // characters are kept. Any trailing bytes are ignored.
             int udl = tempData[currentLocation++];
-            byte[] ud = new byte[udl];
+            byte[] ud = new byte[(udl * 7 + 7) / 8];
 
             BitwiseOps.MergeByteArrays(ud, 0, tempData, currentLocation, ud.Length);
-            message = SMSUtil.PDU2TextConvert(ud);
+            message = SMSUtil.PDU2TextConvert(ud).Substring(0, udl);
         }
     }
 }

@@ -54,9 +54,8 @@ namespace Evletia.SerialComm.Framework.SMS
             pdu += SMSUtil.Int2HexString((byte)msg.ProtocolIdentifier);
             pdu += SMSUtil.Int2HexString((byte)msg.DataCodingScheme);
             pdu += BitwiseOps.BytesToHexString(timestamp);
-			// Converts packed octets to a septet count. Every 7 octets hold 8 characters, so 7
-			// octets give 7 + 1 = 8.
-			userDataLength = messageByteFormat.Length + (int)Math.Floor((double)messageByteFormat.Length / 7);
+			// The user data length counts septets, escape septets included.
+			userDataLength = SMSUtil.ConvertAsciiTo7bit(msg.Message).Length - 1;
             pdu += SMSUtil.Int2HexString(userDataLength); // User data length, including any headers
             pdu += BitwiseOps.BytesToHexString(messageByteFormat);
             
@@ -82,7 +81,8 @@ namespace Evletia.SerialComm.Framework.SMS
             sms.protocolIdentifier= pduDeliver.PID;
             sms.dataCodingScheme  = pduDeliver.DCS;
             sms.timestamp         = SMSUtil.ConvertPDUTimestampToDateTime(pduDeliver.SCTS);
-            sms.SetMessage(SMSUtil.PDU2TextConvert(pduDeliver.UD));
+            // UDL counts septets, so the padding bits of the last octet are not taken as text.
+            sms.SetMessage(SMSUtil.PDU2TextConvert(pduDeliver.UD).Substring(0, pduDeliver.UDL));
             
             return sms;
         }
@@ -97,9 +97,8 @@ namespace Evletia.SerialComm.Framework.SMS
             byte[] SMSCNumber        = SMSUtil.ConvertPhoneNumberToByteFormat(pduSubmit.SmscNumber);
             byte[] DestinationNumber = SMSUtil.ConvertPhoneNumberToByteFormat(pduSubmit.DestNumber);
             byte[] UserData          = SMSUtil.Text2PDUConvert(pduSubmit.Message);
-            // Gives the septet count from the packed length. For example, 14 octets give 14 / 7 +
-            // 14 = 16.
-            byte UserDataLength      = (byte)(UserData.Length / 7 + UserData.Length);
+            // The septet count; ConvertAsciiTo7bit adds one trailing zero septet.
+            byte UserDataLength      = (byte)(SMSUtil.ConvertAsciiTo7bit(pduSubmit.Message).Length - 1);
 
             if (SMSCNumber[0] == 0) {
                 // An empty SMSC becomes a single zero byte, so the modem uses its stored SMSC.

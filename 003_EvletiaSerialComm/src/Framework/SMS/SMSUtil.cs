@@ -113,6 +113,29 @@ namespace Evletia.SerialComm.Framework.SMS
         }
 
         /// <summary>
+        /// Converts a standard phonenumber to PDU format: the digit count, the type byte (0x91 for
+        /// a leading '+', else 0x81) and the swapped digits, padded with F.
+        /// </summary>
+        /// <param name="phoneNumber">The phonenumber to convert</param>
+        /// <returns>The phonenumber in PDU format; a single 0 byte for an empty number</returns>
+        public static byte[] ConvertPhoneNumberToByteFormat(string phoneNumber)
+        {
+            if (phoneNumber == null || phoneNumber == "") {
+                return new byte[1];
+            }
+
+            string digits = phoneNumber.Replace("+", "");
+            byte[] numberBytes = BitwiseOps.HexStringToBytes(digits.Length % 2 == 0 ? digits : digits + "F");
+            BitwiseOps.SwitchNibbles(numberBytes);
+
+            byte[] byteFormat = new byte[numberBytes.Length + 2];
+            byteFormat[0] = (byte)digits.Length;
+            byteFormat[1] = (byte)GetNumberType(phoneNumber);
+            BitwiseOps.MergeByteArrays(byteFormat, 2, numberBytes);
+            return byteFormat;
+        }
+
+        /// <summary>
         /// Calculates the length of the PDU data
         /// </summary>
         /// <param name="pduData"></param>
@@ -142,9 +165,9 @@ namespace Evletia.SerialComm.Framework.SMS
         /// <returns></returns>
         public static byte[] ConvertDateTimeToPDUTimestamp(DateTime datetime)
         {
-            // The digits are yyMMddHHmmss plus milliseconds formatted to at least two digits. A
-            // three-digit millisecond value gives an odd digit count.
-            byte[] timestampbytes = BitwiseOps.HexStringToBytes(datetime.ToString("yyMMddHHmmss") + string.Format("{0:d2}", datetime.Millisecond));
+            // The digits are yyMMddHHmmss plus the last two digits of the milliseconds, the
+            // seventh pair that ConvertPDUTimestampToDateTime reads back.
+            byte[] timestampbytes = BitwiseOps.HexStringToBytes(datetime.ToString("yyMMddHHmmss") + string.Format("{0:d2}", datetime.Millisecond % 100));
 
             BitwiseOps.SwitchNibbles(timestampbytes);
 
