@@ -97,7 +97,27 @@ namespace Evletia.SerialComm.Framework
         ReceivedUnread  = 0,
         ReceivedRead    = 1,
         StoredUnsent    = 2,
-        StoredSent      = 3
+        StoredSent      = 3,
+
+        /// <summary>
+        /// A received message kept as unread.
+        /// </summary>
+        PHONE           = ReceivedUnread,
+
+        /// <summary>
+        /// A received message kept as read.
+        /// </summary>
+        SIM             = ReceivedRead,
+
+        /// <summary>
+        /// A message to send, kept as unsent.
+        /// </summary>
+        DEVICE_INBOX    = StoredUnsent,
+
+        /// <summary>
+        /// A message to send, kept as sent.
+        /// </summary>
+        DEVICE_OUTBOX   = StoredSent
     }
 
     /// <summary>
@@ -114,6 +134,16 @@ namespace Evletia.SerialComm.Framework
         /// Phone memory.
         /// </summary>
         OnPhoneMemory   = MemoryStore.Phonebook_ME,
+
+        /// <summary>
+        /// The memory received messages are read from: the SIM.
+        /// </summary>
+        DEVICE_INBOX    = SimCard,
+
+        /// <summary>
+        /// The second memory messages are read from: the phone memory.
+        /// </summary>
+        DEVICE_OUTBOX   = OnPhoneMemory,
 
         /// <summary>
         /// Memory type not supported by the modem.

@@ -246,9 +246,9 @@ namespace Evletia.SerialComm.IO
 		{
 			lock (this)
 			{
-				// The stream is closed and OnClose raised only when IsConnected is already false,
-				// while the state becomes Disconnected in every case.
-				if (!IsConnected)
+				// The stream is closed and OnClose raised only while connected, while the state
+				// becomes Disconnected in every case.
+				if (IsConnected)
 				{
 					serialStream.Close();
 
@@ -375,8 +375,10 @@ namespace Evletia.SerialComm.IO
 
 			lock(this)
 			{
-				// Just Before We Send The Data, We Reset The Event Handles
+				// Just Before We Send The Data, We Reset The Event Handles, So A Reply That
+				// Comes Back Before The Wait Below Is Still Seen
 				dataSentEvent.Reset();
+				dataReceivedEvent.Reset();
 
 				// Send Data
 				this.Send(data);
@@ -388,9 +390,6 @@ namespace Evletia.SerialComm.IO
 					// block and is released as the exception leaves it.
 					throw new Exception("Send: Sending Data Timed Out");
 				}
-
-				// Just Prior To Waiting On Response, We Reset The Event Handles
-				dataReceivedEvent.Reset();
 
 				// Wait Until Command Timeout Has Passed
 				DateTime commandTimeoutTime = DateTime.Now;
@@ -650,11 +649,7 @@ namespace Evletia.SerialComm.IO
 		{
 			try 
 			{
-				// Begin The Asynchronous Read Operation
-				SerialStream serialStream = (SerialStream) ar.AsyncState;
-				// Every completed write starts another read on the same buffer, even though the
-				// read chain started at open is still going.
-				serialStream.BeginRead(rcvBuffer, 0, rcvBuffer.Length, receiveCallback, serialStream);
+				// Nothing to start: the read chain started at open keeps reading.
 			}
 			catch(Exception ex)
 			{
@@ -828,8 +823,11 @@ namespace Evletia.SerialComm.IO
 				}
 
 				// The writer is not flushed here, so lines may not reach the file until
-				// DisableLogging runs.
-				logFile.WriteLine("[" + logTime + "]" + mode + data);
+				// DisableLogging runs. Sends and receives log from different threads.
+				lock (logFile)
+				{
+					logFile.WriteLine("[" + logTime + "]" + mode + data);
+				}
 			}
 		}
 
