@@ -647,14 +647,7 @@ namespace Evletia.SerialComm.IO
 		/// <param name="ar">The asynchronous result from the connection</param>
 		private void SendCallback(IAsyncResult ar) 
 		{
-			try 
-			{
-				// Nothing to start: the read chain started at open keeps reading.
-			}
-			catch(Exception ex)
-			{
-				this.ReportConnectionError(ex.Message);
-			}
+			// Nothing to start: the read chain started at open keeps reading.
 		}
 
 
