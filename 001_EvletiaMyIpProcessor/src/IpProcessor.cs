@@ -5,7 +5,6 @@ using Evletia.SMSProcessor;
 using Evletia.SMSProcessor.Utility;
 using Evletia.SMSProcessor.Interfaces;
 using Evletia.SerialComm.Framework.SMS;
-using Evletia.SerialComm.Framework.MobileDevice;
 using System.IO.Ports;
 
 
