@@ -180,13 +180,11 @@ namespace Evletia.SerialComm.IO
 			{
 				throw new ObjectDisposedException("SerialStream");
 			}
-			byte[] data = new byte[count];
-			Array.Copy(buffer, offset, data, 0, count);
 			int written = 0;
 			while (written < count)
 			{
 				byte[] rest = new byte[count - written];
-				Array.Copy(data, written, rest, 0, rest.Length);
+				Array.Copy(buffer, offset + written, rest, 0, rest.Length);
 				int n = (int)write(fd, rest, new IntPtr(rest.Length));
 				if (n < 0)
 				{
