@@ -39,19 +39,21 @@ namespace Evletia.Tests.SMSProcessor
             Console.SetOut(console);
         }
 
-        private void Answered(string text, string logged)
+        /// <summary>
+        /// Lets the SMS arrive, waits until logged is logged, and checks that no SMS was sent.
+        /// </summary>
+        private void AnsweredWithoutSms(string text, string logged)
         {
             int sent = phone.Sent(0).Length;
             phone.Arrive(PhoneFixture.Sender, text);
             Assert.True(PhoneFixture.WaitFor(delegate { return log.ToString().Contains(logged); }), log.ToString());
-            if (!logged.StartsWith("Returning result via GSM"))
-                Assert.Equal(sent, phone.Sent(0).Length);
+            Assert.Equal(sent, phone.Sent(0).Length);
         }
 
         [Fact]
         public void ReplyIsMailedToTheAddressGiven()
         {
-            Answered("MYIP: secret someone@example.com", "Returning result via email");
+            AnsweredWithoutSms("MYIP: secret someone@example.com", "Returning result via email");
             Assert.True(PhoneFixture.WaitFor(delegate { return phone.Mail.ToString().Contains("To: <someone@example.com>"); }));
             Assert.Contains("Subject: X-MYIP: 127.0.0.1", phone.Mail.ToString());
             Assert.Contains("\nX-MYIP: 127.0.0.1\n", phone.Mail.ToString());
@@ -60,9 +62,9 @@ namespace Evletia.Tests.SMSProcessor
         [Fact]
         public void WrongOrMissingPasswordIsNotAnswered()
         {
-            Answered("MYIP: wrong", "ERROR IpProcessor: Incorrect Master Password");
+            AnsweredWithoutSms("MYIP: wrong", "ERROR IpProcessor: Incorrect Master Password");
             log.GetStringBuilder().Length = 0;
-            Answered("MYIP:", "ERROR IpProcessor: Incorrect Master Password");
+            AnsweredWithoutSms("MYIP:", "ERROR IpProcessor: Incorrect Master Password");
             Assert.DoesNotContain("Accessing Web", log.ToString());
         }
 
@@ -75,7 +77,7 @@ namespace Evletia.Tests.SMSProcessor
             try
             {
                 int sent = phone.Sent(0).Length;
-                Answered("MYIP: secret", "Returning result via GSM network");
+                phone.Arrive(PhoneFixture.Sender, "MYIP: secret");
                 Assert.Equal(PhoneFixture.Sender + " X-MYIP: ERROR", phone.Sent(sent + 1)[sent]);
             }
             finally
@@ -87,7 +89,7 @@ namespace Evletia.Tests.SMSProcessor
         [Fact]
         public void InvalidEmailAddressIsNotMailed()
         {
-            Answered("MYIP: secret not-an-address", "Invalid Email Address: not-an-address");
+            AnsweredWithoutSms("MYIP: secret not-an-address", "Invalid Email Address: not-an-address");
             Assert.DoesNotContain("not-an-address", phone.Mail.ToString());
         }
 
