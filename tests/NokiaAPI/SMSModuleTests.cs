@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Threading;
 using Evletia.SerialComm.Framework;
 using Evletia.SerialComm.Framework.Interfaces;
@@ -108,6 +109,25 @@ namespace Evletia.Tests.NokiaAPI
             foreach (SMSMessage m in sms.ReadAllMessages())
                 if (m.Message == "incoming abcdefg") copies++;
             Assert.Equal(2, copies);
+        }
+
+        [Fact]
+        public void SMSThatArriveTogetherAreAllRaisedWhileSending()
+        {
+            ArrayList received = ArrayList.Synchronized(new ArrayList());
+            NewSMSHandler handler = delegate(object sender, SMSMessage e) { received.Add(e.Message); };
+            sms.OnIncomingSMS += handler;
+            sms.IncomingSMSEventsEnabled = true;
+            string lines = "";
+            for (int i = 0; i < 10; i++) lines += "+4533333333 together " + i + "\n";
+            File.AppendAllText(PhoneFixture.Port + ".in", lines);
+            // Each arrival is stored on the SIM while this thread sends.
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (received.Count < 10 && DateTime.Now < end)
+                Assert.True(sms.SendMessage(new PDUSubmit("+4587654321", "meanwhile")));
+            sms.IncomingSMSEventsEnabled = false;
+            sms.OnIncomingSMS -= handler;
+            Assert.Equal(10, received.Count);
         }
     }
 }

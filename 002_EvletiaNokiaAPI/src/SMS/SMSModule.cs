@@ -248,22 +248,26 @@ namespace Evletia.NokiaAPI.SMS {
       }
     }
     private bool StoreOrSendMessage(string cmd, string pdu){
-      // Switches to PDU mode before any write or send, because the payload passed here is a hex
-      // PDU.
-      string response = SendCommand("AT+CMGF=0\r\n");
-      bool retval = Util.CheckResponseOK(ref response);
+      // Holds the port for all three commands, so that no other command reaches the phone
+      // between the prompt and the PDU.
+      lock(iSerialIO) {
+        // Switches to PDU mode before any write or send, because the payload passed here is a hex
+        // PDU.
+        string response = SendCommand("AT+CMGF=0\r\n");
+        bool retval = Util.CheckResponseOK(ref response);
       
-      if(retval) {
-        // Waits for the ">" prompt or an error; the PDU is only sent after the prompt, and the
-        // method returns true if the command gets no prompt.
-        response = SendCommand(cmd, new string[]{">", "ERROR\r\n"});
-        if(response.EndsWith(">")){
-          // Ctrl+Z ends the PDU and tells the phone to process it.
-          response = SendCommand(pdu + CTRL.Z);
-          retval = Util.CheckResponseOK(ref response);
+        if(retval) {
+          // Waits for the ">" prompt or an error; the PDU is only sent after the prompt, and the
+          // method returns true if the command gets no prompt.
+          response = SendCommand(cmd, new string[]{">", "ERROR\r\n"});
+          if(response.EndsWith(">")){
+            // Ctrl+Z ends the PDU and tells the phone to process it.
+            response = SendCommand(pdu + CTRL.Z);
+            retval = Util.CheckResponseOK(ref response);
+          }
         }
+        return retval;
       }
-      return retval;
     }
     private string CheckPhonebookEntries(string number){
       // The address book is reloaded at most once every five minutes; the MinValue start forces a
