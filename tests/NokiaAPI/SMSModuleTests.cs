@@ -95,7 +95,7 @@ namespace Evletia.Tests.NokiaAPI
             sms.OnIncomingSMS += handler;
             sms.IncomingSMSEventsEnabled = true;
             phone.Arrive("+4533333333", "incoming abcdefg");
-            for (int i = 0; i < 50 && received.Count == 0; i++) Thread.Sleep(100);
+            PhoneFixture.WaitFor(delegate { return received.Count > 0; });
             sms.IncomingSMSEventsEnabled = false;
             phone.Arrive("+4533333333", "not raised");
             Thread.Sleep(1000);

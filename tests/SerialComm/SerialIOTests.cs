@@ -18,11 +18,6 @@ namespace Evletia.Tests.SerialComm
             Assert.Same(phone.Api.SerialIO, serialIO);
         }
 
-        private static void WaitFor(ICollection events, int count)
-        {
-            for (int i = 0; i < 50 && events.Count < count; i++) Thread.Sleep(100);
-        }
-
         [Fact]
         public void CommandsAreAnswered()
         {
@@ -32,7 +27,7 @@ namespace Evletia.Tests.SerialComm
             Assert.Equal("\r\n+CSQ: 15,99\r\n\r\nOK\r\n", serialIO.SendCommand("AT+CSQ\r\n"));
             Assert.Equal("\r\nERROR\r\n", serialIO.SendCommand("AT+UNKNOWN\r\n"));
             Assert.Equal("\r\n+CSQ:", serialIO.SendCommand("AT+CSQ\r\n", new string[] { "CSQ:" }, 2000));
-            WaitFor(responses, 3);
+            PhoneFixture.WaitFor(delegate { return responses.Count >= 3; });
             serialIO.OnCommandResponse -= handler;
             Assert.Contains("AT+UNKNOWN\r\n\r\nERROR\r\n", responses.ToArray());
 
@@ -54,7 +49,7 @@ namespace Evletia.Tests.SerialComm
             serialIO.AsyncSend("AT+CBC\r\n");
             Assert.True(System.DateTime.Now - start >= System.TimeSpan.FromMilliseconds(450));
             serialIO.CommandPauseInterval = 100;
-            WaitFor(received, 2);
+            PhoneFixture.WaitFor(delegate { return received.Count >= 2; });
             Thread.Sleep(300);
             serialIO.OnReceive -= handler;
             Assert.Contains("+CBC: 0,80", string.Join("", (string[])received.ToArray(typeof(string))));
@@ -73,7 +68,7 @@ namespace Evletia.Tests.SerialComm
             Assert.Equal(ConnectionState.Disconnected, serialIO.ConnectionState);
             serialIO.Open();
             Assert.True(serialIO.IsConnected);
-            WaitFor(events, 2);
+            PhoneFixture.WaitFor(delegate { return events.Count >= 2; });
             serialIO.OnOpen -= opened;
             serialIO.OnClose -= closed;
             Assert.Equal(new object[] { "close", "open" }, events.ToArray());
