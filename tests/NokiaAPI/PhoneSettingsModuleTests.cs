@@ -18,7 +18,7 @@ namespace Evletia.Tests.NokiaAPI
         {
             Assert.True(settings.RestoreStoredProfile());
             Assert.Equal(15.99, settings.GetSignalQuality());
-            Assert.Equal(0.8, settings.GetBatteryCharge());
+            Assert.Equal(80, settings.GetBatteryCharge());
             Assert.Equal("Phone Stub", settings.GetManufacturerIdentification());
             Assert.Equal("Stub 1", settings.GetModelIdentification());
             Assert.Equal("V 1.00", settings.GetFirmwareVersion());

@@ -32,10 +32,13 @@ namespace Evletia.Tests.NokiaAPI
             Assert.Equal("Bo", bo.Name);
 
             Assert.True(phonebook.EditPhonebookEntry(new PhonebookEntry(2, "55555555", NumberType.Local, "Bo Berg")));
+            // A second entry with Anna's number: the address book keeps the first.
+            Assert.True(phonebook.AddPhonebookEntry(new PhonebookEntry(0, "+4544444444", NumberType.International, "Anna Home")));
             Hashtable book = phonebook.GetAddressBook();
             Assert.Equal(2, book.Count);
             Assert.Equal("Bo Berg", ((PhonebookEntry)book["55555555"]).Name);
             Assert.Equal(1, ((PhonebookEntry)book["+4544444444"]).Index);
+            Assert.True(phonebook.RemovePhonebookEntry(3));
 
             Assert.True(phonebook.RemovePhonebookEntry(1));
             Assert.Null(phonebook.ReadPhonebookEntry(1));

@@ -82,6 +82,8 @@ namespace Evletia.Tests.NokiaAPI
         {
             Assert.Throws<ArgumentException>(() => sms.WriteMessageToMemory(new PDUSubmit("123", "x"), WriteToMemoryOptions.SIM));
             Assert.Throws<ArgumentException>(() => sms.WriteMessageToMemory(SMSConvert.DecodePDUData(new PDUDeliver("0004" + "0A915421436587" + "0000" + "62214171050200" + "00")), WriteToMemoryOptions.DEVICE_INBOX));
+            // The phone answers a status it does not know with ERROR instead of the prompt.
+            Assert.False(sms.WriteMessageToMemory(new PDUSubmit("123", "x"), (WriteToMemoryOptions)4));
             Assert.False(sms.SendStoredMessage(200));
             Assert.True(sms.SelectActiveMessageStore(MemoryStore.Phonebook_SM));
             Assert.False(sms.SelectActiveMessageStore(MemoryStore.EmergencyNumber));

@@ -102,8 +102,8 @@ namespace Evletia.NokiaAPI.PhoneSettings {
     /// See parent interface <see cref="IPhoneSettingsModule.GetBatteryCharge"/> for details
     /// </summary>
     public double GetBatteryCharge(){
-      // As with signal quality, a pair such as "0,80" becomes the number 0.8.
-      return GetDoubleValue("AT+CBC\r\n", "(\\d+,\\d+)", "$1");
+      // The reply pair is the charger status and the charge in percent: "0,80" gives 80.
+      return GetDoubleValue("AT+CBC\r\n", "\\d+,(\\d+)", "$1");
     }
 
     /// <summary>

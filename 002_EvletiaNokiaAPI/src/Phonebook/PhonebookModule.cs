@@ -138,9 +138,10 @@ namespace Evletia.NokiaAPI.Phonebook {
         MatchCollection matches = regex.Matches(response);
         foreach(Match m in matches) {
           PhonebookEntry entry = new PhonebookEntry(Int32.Parse(m.Result("$1")), m.Result("$2"), (NumberType) Int32.Parse(m.Result("$3")), m.Result("$4"));
-          // Keyed by number so callers can look up a sender; two entries with the same number make
-          // Add throw ArgumentException.
-          retval.Add(entry.Number, entry);
+          // Keyed by number so callers can look up a sender; of two entries with the same number
+          // the first is kept.
+          if(!retval.Contains(entry.Number))
+            retval.Add(entry.Number, entry);
         }
       }
       return retval;

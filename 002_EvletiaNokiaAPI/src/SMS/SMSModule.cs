@@ -243,8 +243,9 @@ namespace Evletia.NokiaAPI.SMS {
         // the event for that message.
         if(writeIncomingSMSEventsToPhone)
           WriteMessageToMemory(msg, WriteToMemoryOptions.SIM);
-        if(OnNewSMSEvent != null)
-          OnNewSMSEvent(this, msg);
+        NewSMSHandler handlers = OnNewSMSEvent;
+        if(handlers != null)
+          handlers(this, msg);
       }
     }
     private bool StoreOrSendMessage(string cmd, string pdu){
@@ -258,9 +259,10 @@ namespace Evletia.NokiaAPI.SMS {
       
         if(retval) {
           // Waits for the ">" prompt or an error; the PDU is only sent after the prompt, and the
-          // method returns true if the command gets no prompt.
+          // method returns false if the command gets no prompt.
           response = SendCommand(cmd, new string[]{">", "ERROR\r\n"});
-          if(response.EndsWith(">")){
+          retval = response.EndsWith(">");
+          if(retval){
             // Ctrl+Z ends the PDU and tells the phone to process it.
             response = SendCommand(pdu + CTRL.Z);
             retval = Util.CheckResponseOK(ref response);
