@@ -40,6 +40,11 @@ namespace Evletia.Tests.SerialComm
             Assert.Equal("+4540000000", sms.SmscNumber);
             Assert.Equal(new DateTime(2026, 12, 14, 17, 50, 20), sms.Timestamp);
             Assert.Equal(7, sms.UserDataLength);
+
+            // Bit 4 of the type byte does not change the timestamp's seven octets.
+            sms = SMSConvert.DecodePDUData(new PDUDeliver(Deliver.Substring(0, 14) + "14" + Deliver.Substring(16)));
+            Assert.Equal("abcdefg", sms.Message);
+            Assert.Equal(new DateTime(2026, 12, 14, 17, 50, 20), sms.Timestamp);
         }
 
         [Fact]
@@ -66,7 +71,7 @@ namespace Evletia.Tests.SerialComm
             Assert.Equal("hello world", decoded.Message);
             Assert.Equal("+4512345678", decoded.SenderNumber);
             Assert.Equal("+4540000000", decoded.SmscNumber);
-            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5, 78), decoded.Timestamp);
+            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), decoded.Timestamp);
         }
 
         [Fact]
@@ -93,8 +98,10 @@ namespace Evletia.Tests.SerialComm
         public void TimestampsAndLengths()
         {
             byte[] stamp = SMSUtil.ConvertDateTimeToPDUTimestamp(new DateTime(2026, 12, 14, 17, 50, 20, 345));
-            Assert.Equal("62214171050254", BitwiseOps.BytesToHexString(stamp));
-            Assert.Equal(new DateTime(2026, 12, 14, 17, 50, 20, 45), SMSUtil.ConvertPDUTimestampToDateTime(stamp));
+            Assert.Equal("62214171050200", BitwiseOps.BytesToHexString(stamp));
+            Assert.Equal(new DateTime(2026, 12, 14, 17, 50, 20), SMSUtil.ConvertPDUTimestampToDateTime(stamp));
+            // The seventh octet is the time zone, here UTC-5 (sign bit set), not part of the time.
+            Assert.Equal(new DateTime(2026, 12, 14, 17, 50, 20), SMSUtil.ConvertPDUTimestampToDateTime(BitwiseOps.HexStringToBytes("6221417105020A")));
             Assert.Equal(20, SMSUtil.CalculateTPDLength("0011000A9154214365870000AA0761F1985C369F01"));
             Assert.Equal(25, SMSUtil.CalculateTPDLength(Deliver));
         }

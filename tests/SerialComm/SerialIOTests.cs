@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Evletia.SerialComm.Framework.Interfaces;
@@ -73,6 +75,28 @@ namespace Evletia.Tests.SerialComm
             serialIO.OnClose -= closed;
             Assert.Equal(new object[] { "close", "open" }, events.ToArray());
             Assert.Equal("\r\nOK\r\n", serialIO.SendCommand("AT\r\n"));
+        }
+
+        [Fact]
+        public void SecondPortWithSplitRepliesLeavesTheFirstWorking()
+        {
+            // A device on a second port that answers every line with "O", then "K\r\n" a moment later.
+            File.Delete("COMS");
+            File.WriteAllText("split.sh", "while read l; do printf O; sleep 0.3; printf 'K\\r\\n'; done\n");
+            Process device = PhoneFixture.Start("socat", "pty,raw,echo=0,link=COMS EXEC:\"sh split.sh\"", Environment.CurrentDirectory);
+            try
+            {
+                PhoneFixture.WaitFor(delegate { return File.Exists("COMS"); });
+                ISerialIO second = SerialIOService.Instance.GetSerialConnection("COMS");
+                second.Open();
+                Assert.Equal("OK\r\n", second.SendCommand("AT\r\n"));
+                Assert.Equal("\r\nOK\r\n", serialIO.SendCommand("AT\r\n"));
+                second.Close();
+            }
+            finally
+            {
+                device.Kill();
+            }
         }
 
         [Fact]

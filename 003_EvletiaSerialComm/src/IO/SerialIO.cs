@@ -107,10 +107,9 @@ namespace Evletia.SerialComm.IO
 		private System.Threading.ManualResetEvent dataReceivedEvent;
 		private System.Threading.ManualResetEvent dataSentEvent;
 		/// <summary>
-		/// Static, so every SerialIO shares one stream, and building a new instance replaces the
-		/// stream that all the others use.
+		/// Each SerialIO has its own stream, so one instance a port.
 		/// </summary>
-		private static SerialStream serialStream;
+		private SerialStream serialStream;
 
 		// Note: CommandIntervalTime Can Potentially Be An Issue With SerialIO Being A Service And
 		// Having More Than One Reference To It
@@ -124,10 +123,10 @@ namespace Evletia.SerialComm.IO
 		private int commandTimeout, commandInterval = 0;
 		private string[] endTokens;
 		/// <summary>
-		/// Also used as the lock object, and since each assignment puts in a new string, the two
-		/// sides can end up locking on different objects.
+		/// The text read since SendCommand last took it, guarded by receivedDataLock.
 		/// </summary>
 		private string lastReceivedData = "";
+		private object receivedDataLock = new object();
 		private ConnectionState connectionState = ConnectionState.Disconnected;
 
 		enum LoggingType { Send, Receive, Error }
@@ -215,8 +214,6 @@ namespace Evletia.SerialComm.IO
 		{
 			get 
 			{ 
-				// Reads the shared static stream, so the answer reflects whichever instance
-				// created it most recently.
 				return !serialStream.Closed; 
 			}
 		}
@@ -375,10 +372,14 @@ namespace Evletia.SerialComm.IO
 
 			lock(this)
 			{
-				// Just Before We Send The Data, We Reset The Event Handles, So A Reply That
-				// Comes Back Before The Wait Below Is Still Seen
+				// Just Before We Send The Data, We Reset The Event Handles And Drop Earlier Text,
+				// So A Reply That Comes Back Before The Wait Below Is Still Seen
 				dataSentEvent.Reset();
 				dataReceivedEvent.Reset();
+				lock(receivedDataLock)
+				{
+					lastReceivedData = "";
+				}
 
 				// Send Data
 				this.Send(data);
@@ -410,29 +411,27 @@ namespace Evletia.SerialComm.IO
 
 					if(commandReady == true) 
 					{
-						lock(this.lastReceivedData)
+						lock(receivedDataLock)
 						{
 							// Takes and clears the shared text in one step so one chunk isn't
-							// processed twice; a second read that arrives before this runs
-							// overwrites the first and loses it.
+							// processed twice.
 							strReceivedData = lastReceivedData;
 							lastReceivedData = "";
 						}
 
-						// We Scan For Any End Tokens
-						int i = ScanForEndTokens(strReceivedData, endTokens);
+						// Appending to null gives the text itself.
+						strCommandResponse += strReceivedData;
+
+						// We Scan The Whole Response For Any End Tokens, So A Token Split Across
+						// Reads Is Found
+						int i = ScanForEndTokens(strCommandResponse, endTokens);
 
 						if(i >= 0) // If An End Token Is Found, The Command Is Complete
 						{
 							// i is the index just past the token, so the token is kept in the
-							// response and anything after it in the chunk is dropped. Appending to
-							// null gives the text itself.
-							strCommandResponse += strReceivedData.Substring(0, i);
+							// response and anything after it is dropped.
+							strCommandResponse = strCommandResponse.Substring(0, i);
 							commandComplete = true;
-						}
-						else
-						{
-							strCommandResponse += strReceivedData;
 						}
 					}
 					else
@@ -680,11 +679,10 @@ namespace Evletia.SerialComm.IO
 					}
 
 					// Tell Send Function To Stop Waiting
-					lock(this.lastReceivedData)
+					lock(receivedDataLock)
 					{
-						// Replaces the text rather than adding to it, so if SendCommand hasn't
-						// taken the last chunk yet, that chunk is lost.
-						this.lastReceivedData = temporarilyCachedData;
+						// Adds to the text, so a chunk SendCommand hasn't taken yet is kept.
+						this.lastReceivedData += temporarilyCachedData;
 					}
 
 					dataReceivedEvent.Set();
@@ -751,7 +749,7 @@ namespace Evletia.SerialComm.IO
 			// Generate End Token Pattern
 			foreach(string endToken in endTokens) 
 			{
-				endTokenPattern += endToken + "|";
+				endTokenPattern += Regex.Escape(endToken) + "|";
 			}
 			
 			// Remove Last '|' Charactar

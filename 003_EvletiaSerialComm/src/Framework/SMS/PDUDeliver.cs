@@ -185,8 +185,8 @@ namespace Evletia.SerialComm.Framework.SMS
             pid = (ProtocolIdentifier)pduBytes[currentLocation++];
             dcs = (DataCodingScheme)pduBytes[currentLocation++];
 
-            // The timestamp size is chosen from the VPF bits: 1 byte when Relative, otherwise 7.
-            scts = new byte[(pduTypeDeliver.VPF == ValidityPeriodFormat.Relative ? 1 : 7)];
+            // The service centre timestamp is always 7 bytes; a DELIVER has no VPF bits.
+            scts = new byte[7];
             BitwiseOps.MergeByteArrays(scts, 0, pduBytes, currentLocation, scts.Length);
             currentLocation += scts.Length;
       

@@ -185,6 +185,7 @@ namespace Evletia.SerialComm.Framework.SMS
                 byte[] destination = new byte[(tempData[currentLocation] / 2) + (tempData[currentLocation] % 2) + 2];
                 BitwiseOps.MergeByteArrays(destination, 0, tempData, currentLocation, destination.Length);
                 destNumber = SMSUtil.ConvertByteFormatToPhoneNumber(destination);
+                destNumberType = SMSUtil.ConvertByteToNumberType(destination[1]);
                 currentLocation += destination.Length;
             } else {
                 destNumber = "";

@@ -179,8 +179,9 @@ namespace Evletia.SerialComm.Framework.SMS
 				return message; 
 			}
 			set {
-				Altered();
+				// Set first, so a message that is too long leaves the raw PDU in place.
 				SetMessage(value);
+				Altered();
 			}
         }
 
@@ -249,13 +250,13 @@ namespace Evletia.SerialComm.Framework.SMS
 			smscNumber = number;
 			smscNumberType = SMSUtil.GetNumberType(number);
 			// The length counts digits only, so "+123" gives 3.
-			smscNumLength = number.Replace("+", "").Length;
+			smscNumLength = number == null ? 0 : number.Replace("+", "").Length;
 		}
 
 		internal void SetSenderNumber(string number) {
 			senderNumber = number;
 			senderNumberType = SMSUtil.GetNumberType(number);
-			senderNumLength = number.Replace("+", "").Length;
+			senderNumLength = number == null ? 0 : number.Replace("+", "").Length;
 		}
 
 		internal void SetMessage(string message) {

@@ -12,7 +12,7 @@ namespace Evletia.SerialComm.Framework.SMS
 		#region Defines/Constants/Type Definitions/Structures
 
         // matches non-empty hex strings. I prefer not to allow empty hex strings
-        private static Regex isHexStringRegex = new Regex("^[A-F,a-f,0-9]+$", RegexOptions.Compiled);
+        private static Regex isHexStringRegex = new Regex("^[A-Fa-f0-9]+$", RegexOptions.Compiled);
         #endregion Defines/Constants/Type Definitions/Structures
 		
 
@@ -27,8 +27,7 @@ namespace Evletia.SerialComm.Framework.SMS
         /// </returns>
         public static bool IsHexString(string inputString)
 		{
-			// Empty input fails because of the +. The commas inside the class also let ','
-			// through.
+			// Empty input fails because of the +.
 			return isHexStringRegex.Match(inputString).Success;
 		}
 
@@ -165,9 +164,8 @@ namespace Evletia.SerialComm.Framework.SMS
         /// <returns></returns>
         public static byte[] ConvertDateTimeToPDUTimestamp(DateTime datetime)
         {
-            // The digits are yyMMddHHmmss plus the last two digits of the milliseconds, the
-            // seventh pair that ConvertPDUTimestampToDateTime reads back.
-            byte[] timestampbytes = BitwiseOps.HexStringToBytes(datetime.ToString("yyMMddHHmmss") + string.Format("{0:d2}", datetime.Millisecond % 100));
+            // The digits are yyMMddHHmmss plus the time zone "00", as a DateTime holds none.
+            byte[] timestampbytes = BitwiseOps.HexStringToBytes(datetime.ToString("yyMMddHHmmss") + "00");
 
             BitwiseOps.SwitchNibbles(timestampbytes);
 
@@ -187,7 +185,7 @@ namespace Evletia.SerialComm.Framework.SMS
 			
             BitwiseOps.SwitchNibbles(swapedBytes);
 
-            // Expects at least 14 digits. The year is taken as 2000 + YY.
+            // Expects at least 12 digits. The year is taken as 2000 + YY.
             return ConvertPDUTimestampToDateTime(BitwiseOps.BytesToHexString(swapedBytes));
         }
 
@@ -197,8 +195,8 @@ namespace Evletia.SerialComm.Framework.SMS
         /// <param name="dateString">The PDU timestmp string.</param>
         public static DateTime ConvertPDUTimestampToDateTime(string dateString)
         {
-            // The seventh pair is passed as milliseconds, not a timezone.
-            return new DateTime(2000 + int.Parse(dateString.Substring(0, 2)), int.Parse(dateString.Substring(2, 2)), int.Parse(dateString.Substring(4, 2)), int.Parse(dateString.Substring(6, 2)), int.Parse(dateString.Substring(8, 2)), int.Parse(dateString.Substring(10, 2)), int.Parse(dateString.Substring(12, 2)));
+            // The seventh pair is the time zone, which a DateTime does not hold, so it is not read.
+            return new DateTime(2000 + int.Parse(dateString.Substring(0, 2)), int.Parse(dateString.Substring(2, 2)), int.Parse(dateString.Substring(4, 2)), int.Parse(dateString.Substring(6, 2)), int.Parse(dateString.Substring(8, 2)), int.Parse(dateString.Substring(10, 2)));
         }
 
         /// <summary>
