@@ -50,11 +50,20 @@ namespace Evletia.Tests
         /// </summary>
         public static Process StartPhone(string folder, string port)
         {
-            foreach (string file in new string[] { port, port + ".in", port + ".sent" })
+            foreach (string file in new string[] { port + ".in", port + ".sent" })
                 File.Delete(Path.Combine(folder, file));
-            Process phone = Start("socat", "pty,raw,echo=0,link=" + Path.Combine(folder, port) + " EXEC:\"mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PhoneStub.exe") + " " + port + "\"", folder);
+            return StartDevice(folder, port, "mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PhoneStub.exe") + " " + port);
+        }
+
+        /// <summary>
+        /// Starts command as the device on a socat pseudo-terminal linked as port in folder.
+        /// </summary>
+        public static Process StartDevice(string folder, string port, string command)
+        {
+            File.Delete(Path.Combine(folder, port));
+            Process device = Start("socat", "pty,raw,echo=0,link=" + Path.Combine(folder, port) + " EXEC:\"" + command + "\"", folder);
             WaitFor(delegate { return File.Exists(Path.Combine(folder, port)); });
-            return phone;
+            return device;
         }
 
         /// <summary>

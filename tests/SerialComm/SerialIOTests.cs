@@ -81,12 +81,10 @@ namespace Evletia.Tests.SerialComm
         public void SecondPortWithSplitRepliesLeavesTheFirstWorking()
         {
             // A device on a second port that answers every line with "O", then "K\r\n" a moment later.
-            File.Delete("COMS");
             File.WriteAllText("split.sh", "while read l; do printf O; sleep 0.3; printf 'K\\r\\n'; done\n");
-            Process device = PhoneFixture.Start("socat", "pty,raw,echo=0,link=COMS EXEC:\"sh split.sh\"", Environment.CurrentDirectory);
+            Process device = PhoneFixture.StartDevice(Environment.CurrentDirectory, "COMS", "sh split.sh");
             try
             {
-                PhoneFixture.WaitFor(delegate { return File.Exists("COMS"); });
                 ISerialIO second = SerialIOService.Instance.GetSerialConnection("COMS");
                 second.Open();
                 Assert.Equal("OK\r\n", second.SendCommand("AT\r\n"));
