@@ -66,7 +66,7 @@ namespace Evletia.NokiaAPI {
       iSerialIO.Open();
       // Echo is turned off so responses hold only the phone's reply and the end-token checks still
       // match.
-      string response = iSerialIO.SendCommand("ATE0\r\n");
+      iSerialIO.SendCommand("ATE0\r\n");
     }
     private ISMSModule GetSMSModule(){
       if(smsModule == null)

@@ -68,7 +68,7 @@ namespace Evletia.NokiaAPI.PhoneSettings {
 		}
 
     /// <summary>
-    /// See parent interface <see cref="IBaseModule.RestoreStoredProfile"/> for details
+    /// See parent interface <see cref="IPhoneSettingsModule.RestoreStoredProfile"/> for details
     /// </summary>
     public bool RestoreStoredProfile(){
       return GetBoolValue("ATZ\r\n");

@@ -156,9 +156,9 @@ namespace Evletia.NokiaAPI.SMS {
     /// See parent interface <see cref="ISMSModule.SendStoredMessage"/> for details
     /// </summary>
     public bool SendStoredMessage(int msgNum, string toNumber) {
-      // 145 marks an international number starting with "+", 129 any other format.
-      string tosca = toNumber.StartsWith("+") ? "145" : "129";
-      string response = SendCommand("AT+CMSS=" + msgNum.ToString() + ",\"" + toNumber + "\"," + tosca + "\r\n");
+      // A number starting with "+" is sent as international, any other format as local.
+      int numberType = (int) (toNumber.StartsWith("+") ? NumberType.International : NumberType.Local);
+      string response = SendCommand("AT+CMSS=" + msgNum.ToString() + ",\"" + toNumber + "\"," + numberType + "\r\n");
       return Util.CheckResponseOK(ref response);
     }
 
@@ -197,7 +197,7 @@ namespace Evletia.NokiaAPI.SMS {
       // make copy of preferred messaging storage and temporarily change it 
       // so we can read multiple memory locations
       PreferredMemoryStorage oldStorage = PreferredMemoryStorage;
-      PreferredMemoryStorage tempStorage = (PreferredMemoryStorage) oldStorage.Clone();
+      PreferredMemoryStorage tempStorage = oldStorage.Clone();
 
       tempStorage.Inbox = SMSMemoryStore.DEVICE_INBOX;
       // The storage is switched before each read because AT+CMGL lists the store currently
