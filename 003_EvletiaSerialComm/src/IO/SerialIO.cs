@@ -485,7 +485,7 @@ namespace Evletia.SerialComm.IO
 
 			loggingEnabled = true;
 			// Append keeps an existing file; any other mode overwrites it.
-			logFile = new StreamWriter(filename, (logFileMode==LogFileMode.Append) ? true : false);
+			logFile = new StreamWriter(filename, logFileMode == LogFileMode.Append);
 		}
 
 
@@ -617,9 +617,6 @@ namespace Evletia.SerialComm.IO
 					// any character above 255, which ends up reported as a connection error.
 					serialSendBuffer[i] = Convert.ToByte(data[i]);
 				}
-
-				// Query Whether The Serial Stream Can Be Written To
-				bool canWrite = serialStream.CanWrite;
 
 				// Start Asynchronous Write
 				IAsyncResult result = serialStream.BeginWrite(serialSendBuffer, 0, serialSendBuffer.Length, sendCallback, serialStream);

@@ -196,7 +196,7 @@ namespace Evletia.SerialComm.Framework.SMS
             dcs = (DataCodingScheme)tempData[currentLocation++];
       
             // VPF NotPresent means no VP bytes follow, so nothing is consumed.
-            if ((byte)pduTypeSubmit.VPF != 0x0)    // if it's zero then length becomes 0, leave as 0
+            if (pduTypeSubmit.VPF != ValidityPeriodFormat.NotPresent)
             {
                 vp = new byte[(pduTypeSubmit.VPF == ValidityPeriodFormat.Relative ? 1 : 7)];
                 BitwiseOps.MergeByteArrays(vp, 0, tempData, currentLocation, vp.Length);

@@ -143,8 +143,8 @@ namespace Evletia.SerialComm.Framework.SMS
         {
             // Subtracts the SCA block, its length byte plus its octets, giving the TPDU length
             // used by AT+CMGS.
-            int programLength = pduData[0] + 1;
-            return pduData.Length - programLength;
+            int scaLength = pduData[0] + 1;
+            return pduData.Length - scaLength;
         }
 
         /// <summary>
@@ -234,12 +234,11 @@ namespace Evletia.SerialComm.Framework.SMS
             int i = 0;
             int writeIndex = 0;
             byte[] tempStore = new byte[count];
-			int tempStoreLen = tempStore.Length;
             // Sized at 2 * count + 1, which is more than the 8/7 growth needs.
             byte[] newData = new byte[tempStore.Length * 2 + 1];
             Array.Copy(bytes, index, tempStore, 0, count);
 			
-            for (i = 0; i < tempStoreLen; i++) {
+            for (i = 0; i < tempStore.Length; i++) {
                 if (i % 7 == 0) {
                     newData[writeIndex++] = (byte)(tempStore[i] & 127);
                 } else if (i % 7 == 6) {
