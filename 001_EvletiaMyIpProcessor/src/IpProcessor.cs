@@ -73,15 +73,15 @@ namespace Evletia.MyIpProcessor
 			}
 
 			log.Info("Accessing Web");
-			string whereToGo = processorHelperData.GetSetting("MYIP_ipUrl");
-			HttpWebComm whatToDo = new HttpWebComm();
-			string whatsUp = whatToDo.GetUrl(whereToGo);
+			string ipUrl = processorHelperData.GetSetting("MYIP_ipUrl");
+			HttpWebComm httpWebComm = new HttpWebComm();
+			string ipAddress = httpWebComm.GetUrl(ipUrl);
 			string returnMessage="";
 			// A page body that is not a bare IP address yields an ERROR reply rather than the raw
 			// text.
-			if(StringUtil.IsValidIPAddress(whatsUp))
+			if(StringUtil.IsValidIPAddress(ipAddress))
 			{
-				returnMessage = string.Format("X-{0} {1}", MessageCode, whatsUp);
+				returnMessage = string.Format("X-{0} {1}", MessageCode, ipAddress);
 			}
 			else
 			{
