@@ -9,4 +9,4 @@ socat pty,raw,echo=0,link=COM1 EXEC:"mono stubs/PhoneStub/bin/Debug/net48/PhoneS
 python3 stubs/ipstub.py 8071 &
 /usr/bin/python3 -u -m aiosmtpd -n -l 127.0.0.1:25 &
 sleep 1
-mono 004_TestApp/bin/Debug/net48/TestApp.exe
+mono TestApp/bin/Debug/net48/TestApp.exe

@@ -15,7 +15,7 @@ namespace Evletia.Tests.TestApp
         private static Process StartApp(string folder, StringBuilder output)
         {
             string configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
-            Process app = PhoneFixture.Start("mono", Path.Combine(PhoneFixture.Root, "004_TestApp/bin/" + configuration + "/net48/TestApp.exe"), folder);
+            Process app = PhoneFixture.Start("mono", Path.Combine(PhoneFixture.Root, "TestApp/bin/" + configuration + "/net48/TestApp.exe"), folder);
             app.OutputDataReceived += delegate(object sender, DataReceivedEventArgs e) { lock (output) output.Append(e.Data + "\n"); };
             app.BeginOutputReadLine();
             return app;
